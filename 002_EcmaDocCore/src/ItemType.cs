@@ -9,6 +9,11 @@ namespace EcmaDoc.Core
 	public enum ItemType
 	{
 		/// <summary>
+		/// Specifies no type; as a filter it accepts any kind.
+		/// </summary>
+		None = 0x00,
+
+		/// <summary>
 		/// Specifies an object type; a application-specific extension to ECMAScript.
 		/// </summary>
 		Object = 0x01,

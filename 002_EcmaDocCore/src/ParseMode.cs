@@ -13,12 +13,12 @@ namespace EcmaDoc.Core
 		/// <summary>
 		/// Blocks are parsed based on function and scaped-function rules.
 		/// </summary>
-		Function = 0x2,
+		FunctionPublic = 0x2,
 
 		/// <summary>
 		/// Block are parsed based on constructor and nested constructor rules.
 		/// </summary>
-		Constructor = 0x3,
+		FunctionConstructor = 0x3,
 
 		/// <summary>
 		/// Blocks are parsed based on literal and expando-literal rules.

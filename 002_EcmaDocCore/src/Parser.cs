@@ -306,7 +306,7 @@ namespace EcmaDoc.Core
 
             // Only function-mode passes advance progress. Their count is compared with the number
             // of stored functions.
-            if (mode == ParseMode.Function)
+            if (mode == ParseMode.FunctionPublic || mode == ParseMode.FunctionConstructor)
             {
                 contextIndex++;
                 OnParseProgress(new ParseProgressEventArgs(GetPercentDone(contextIndex), fileName));

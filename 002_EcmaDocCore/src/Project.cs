@@ -593,7 +593,7 @@ namespace EcmaDoc.Core
 							List<object> thread;
 							if (index > 0)
 							{
-								thread = currentThread.Duplicate();
+								thread = currentThread.Duplicate<object>();
 								threads.Add(thread);
 							}
 							else
@@ -694,7 +694,7 @@ namespace EcmaDoc.Core
 						continue;
 
 					// start at farthest ancestor and work toward current type
-					var ancestors = type.Ancestors.Flatten();
+					var ancestors = type.Ancestors.Flatten<CodeItem>();
 					foreach (var ancestor in ancestors)
 					{
 						// add new members first so they are available immediately for overriding

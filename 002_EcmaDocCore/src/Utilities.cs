@@ -15,9 +15,8 @@ namespace EcmaDoc.Core
 		/// </summary>
 		public static string ApplicationPath
 		{
-			// CodeBase is a file URI, so the scheme is stripped and slashes flipped; escaped
-			// characters such as "%20" are left as they are.
-			get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", string.Empty).Replace("/", "\\")); }
+			// CodeBase is a file URI; its local path is the assembly's file on any system.
+			get { return Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath); }
 		}
 
 		/// <summary>

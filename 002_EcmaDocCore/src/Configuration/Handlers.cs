@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Text.RegularExpressions;
 using EcmaDoc.Core.Items;
-using Peltetor.SourceCodeUtilities;
 
 namespace EcmaDoc.Core.Configuration
 {
