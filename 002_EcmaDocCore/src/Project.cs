@@ -486,7 +486,10 @@ namespace EcmaDoc.Core
 
 						foreach (var argument in args)
 						{
-							argument.TypeUrl = ResolveTypeUrl(argument.Type, currentMember);
+							if (!String.IsNullOrEmpty(argument.Type))
+							{
+								argument.TypeUrl = ResolveTypeUrl(argument.Type, currentMember);
+							}
 
 							if (!String.IsNullOrEmpty(argument.Description))
 							{
@@ -497,7 +500,10 @@ namespace EcmaDoc.Core
 						if (function.Returns != null)
 						{
 							var returns = function.Returns;
-							returns.TypeUrl = ResolveTypeUrl(returns.Type, currentMember);
+							if (!String.IsNullOrEmpty(returns.Type))
+							{
+								returns.TypeUrl = ResolveTypeUrl(returns.Type, currentMember);
+							}
 							
 							if (!String.IsNullOrEmpty(returns.Description))
 							{
@@ -1157,7 +1163,7 @@ namespace EcmaDoc.Core
 
 			var resolvedPath = Info.ResolvePath(pathInfo.Path);
 			var extensions = pathInfo.IncludeExtensions;
-			var files = Directory.GetFiles(resolvedPath, extensions, SearchOption.AllDirectories);
+			var files = extensions.Split(';').SelectMany(pattern => Directory.GetFiles(resolvedPath, pattern, SearchOption.AllDirectories));
 			var list = new List<string>(files.Where(pathInfo.IsValidFile));
 			return list;
 		}

@@ -112,7 +112,7 @@ namespace EcmaDoc.Core.Configuration
 				context.Parser.AddMember(currentItem, newFunctionCtxt, functDeclLeft, mf);
 			}
 			// if we don't have a left name but a right one, add it under the right name
-			if (isAnonMethod && !isAnon)
+			if (isAnon && !isAnonMethod)
 			{
 				context.Parser.AddMember(currentItem, newFunctionCtxt, functDeclRight, mf);
 			}
@@ -130,7 +130,7 @@ namespace EcmaDoc.Core.Configuration
 		{
 			GroupCollection gc = context.Match.Groups;
 			string str = context.Parser.GetString(gc["StringIndex"].Value);
-			string comment = context.Parser.GetString(gc["CommentIndex"].Value);
+			string comment = context.Parser.GetComment(gc["CommentIndex"].Value);
 			DocumentItem doc = context.Object.OwnerDocument;
 			if (doc != null)
 			{
