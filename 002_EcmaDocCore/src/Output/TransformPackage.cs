@@ -52,6 +52,8 @@ namespace EcmaDoc.Core.Output
 		public void Transform(XslCompiledTransform stylesheet, XmlDocument document, XmlNode contextNode, string outputPath, Dictionary<string, object> parameters)
 		{
 			var arguments = new XsltArgumentList();
+			// The project page lists the documents only when their pages are written.
+			arguments.AddParam("outputDocuments", string.Empty, this.project.Info.OutputDocuments.ToString().ToLower());
 			if (parameters != null)
 			{
 				foreach (var parameter in parameters)
