@@ -41,8 +41,8 @@ namespace EcmaDoc.Core.Configuration
 			this.FileExtension = ".html";
 			this.Locations = new List<PathInfo>();
 			// The base definitions file is seeded here so a new project parses against it; Parse
-			// replaces this list with the saved file entries.
-			this.Files = new List<string>(new[] { Utilities.ExpandPath(BaseEcma3) });
+			// replaces this list with the saved file entries. ResolvePath expands $Resources.
+			this.Files = new List<string>(new[] { BaseEcma3 });
 			this.Config = ParserConfig.Global;
 			this.OutputPath = "apidocs";
 		}
@@ -338,13 +338,12 @@ namespace EcmaDoc.Core.Configuration
 				throw new ArgumentNullException("path");
 
 			// A case-insensitive "$resources" prefix selects the application's Resources folder,
-			// for example "$Resources/Base/x.js" becomes "<app>\Resources\base\x.js".
+			// for example "$Resources/Base/x.js" becomes "<app>\Resources\Base\x.js".
 			if (path.ToLower().IndexOf("$resources") == 0)
 			{
 				string resources = GetResourcePath();
-				// The whole path is lowercased here, so the remainder loses its casing; this
-				// matters only on case-sensitive file systems.
-				string partial = path.ToLower().Replace("$resources", string.Empty);
+				// The remainder keeps its case, which case-sensitive file systems need.
+				string partial = path.Substring("$resources".Length);
 
 				// One leading separator is dropped because Path.Combine would treat a rooted
 				// second argument as replacing the first.
