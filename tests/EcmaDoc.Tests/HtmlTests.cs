@@ -159,8 +159,7 @@ namespace EcmaDoc.Tests
 		public void PageOptionsChooseWhichPagesAreWritten()
 		{
 			var example = TestProject.Example();
-			File.WriteAllText(example.ProjectFile, File.ReadAllText(example.ProjectFile)
-				.Replace("outputMembersOnSinglePage=\"true\" outputDocuments=\"true\"", "outputMembersOnSinglePage=\"false\" outputDocuments=\"false\""));
+			example.Edit("outputMembersOnSinglePage=\"true\" outputDocuments=\"true\"", "outputMembersOnSinglePage=\"false\" outputDocuments=\"false\"");
 
 			example.Run("Process project");
 
@@ -181,13 +180,13 @@ namespace EcmaDoc.Tests
 			Assert.Contains("<body class=\"hidePrivates\">", circle);
 			Assert.Contains("togglePrivates()", circle);
 
-			File.WriteAllText(example.ProjectFile, File.ReadAllText(example.ProjectFile).Replace("showPrivateMembers=\"false\"", "showPrivateMembers=\"true\""));
+			example.Edit("showPrivateMembers=\"false\"", "showPrivateMembers=\"true\"");
 			example.Run("Process project");
 			circle = Page(example, "shapes.Circle.html");
 			Assert.Contains("<tr class=\"private\">", circle);
 			Assert.DoesNotContain("hidePrivates\"", circle);
 
-			File.WriteAllText(example.ProjectFile, File.ReadAllText(example.ProjectFile).Replace("documentPrivateMembers=\"true\"", "documentPrivateMembers=\"false\""));
+			example.Edit("documentPrivateMembers=\"true\"", "documentPrivateMembers=\"false\"");
 			example.Run("Process project");
 			Assert.DoesNotContain("check", Page(example, "shapes.Circle.html"));
 			Assert.DoesNotContain("check", Page(example, "memberindex.html"));
@@ -200,7 +199,7 @@ namespace EcmaDoc.Tests
 			example.Run("Process project");
 			Assert.Contains("<h3>classes</h3>", Page(example, "contents.html"));
 
-			File.WriteAllText(example.ProjectFile, File.ReadAllText(example.ProjectFile).Replace("groupBy=\"type\"", "groupBy=\"none\""));
+			example.Edit("groupBy=\"type\"", "groupBy=\"none\"");
 			example.Run("Process project");
 			var contents = Page(example, "contents.html");
 			Assert.DoesNotContain("<h3>", contents);

@@ -89,6 +89,14 @@ namespace EcmaDoc.Tests
 			return Write(new Dictionary<string, string> { { fileName, code } }, options);
 		}
 
+		/// <summary>
+		/// Replaces a piece of the project file, such as one option.
+		/// </summary>
+		public void Edit(string oldValue, string newValue)
+		{
+			File.WriteAllText(ProjectFile, File.ReadAllText(ProjectFile).Replace(oldValue, newValue));
+		}
+
 		public Project Run(string operation)
 		{
 			var project = Project.Create(ProjectFile);
