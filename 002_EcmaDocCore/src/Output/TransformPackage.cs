@@ -18,7 +18,7 @@ namespace EcmaDoc.Core.Output
 		public TransformPackage(Project project)
 		{
 			this.project = project;
-			this.themePath = Utilities.ExpandPath(Path.Combine(Path.Combine("Resources", "Themes"), project.Info.Theme));
+			this.themePath = Utilities.ExpandPath(Path.Combine("Resources", "Themes", project.Info.Theme));
 
 			this.XsltProject = this.Load("project.xsl");
 			this.XsltContents = this.Load("contents.xsl");
