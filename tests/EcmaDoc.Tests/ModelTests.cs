@@ -153,10 +153,20 @@ namespace EcmaDoc.Tests
 		[Fact]
 		public void ParserSectionOfAProjectFileOverridesParserXml()
 		{
-			var parser = "<parser><format><VariableSynopsisGlobal>global {0} of {1}</VariableSynopsisGlobal></format></parser>";
-			var xml = TestProject.Write(new Dictionary<string, string> { { "a.js", Doc("A count.", "@type Number") + "var count = 0;\n" } }, parser: parser).Model();
+			var parser = "<parser><format><VariableSynopsisGlobal>global {0} of {1}</VariableSynopsisGlobal></format>" +
+				"<modes><mode name=\"Global\" order=\"Namespace, Function, Variable\" /></modes></parser>";
+			var files = new Dictionary<string, string> { { "a.js", Doc("A count.", "@type Number") + "var count = 0;\n" + Doc("Colors.") + "var Colors = { red: 1 };\n" } };
+			var xml = TestProject.Write(files, parser: parser).Model();
 
-			Assert.Equal("global count of Number", Single(xml, "//variable[@name='count']").GetAttribute("synopsis"));
+			var count = Single(xml, "//variable[@name='count']");
+			Assert.Equal("global count of Number", count.GetAttribute("synopsis"));
+			Assert.Equal(Mdn + "Number", count.GetAttribute("typeUrl"));
+			Assert.Null(xml.SelectSingleNode("//object[@name='Colors']"));
+
+			// The override stays with its project: the next project parses with Parser.xml's rules.
+			xml = TestProject.Write(files).Model();
+			Single(xml, "//object[@name='Colors']");
+			Assert.Equal("var count : Number", Single(xml, "//variable[@name='count']").GetAttribute("synopsis"));
 		}
 
 		[Fact]

@@ -159,10 +159,12 @@ namespace EcmaDoc.Core.Configuration
 
 		internal static ParserConfig Create(XmlNode localParserConfig)
 		{
-			// MemberwiseClone is shallow: the Tokens, Expressions and ParseOrder dictionaries are
-			// shared with Global, so local overrides written by ParseXml also change the global
-			// config.
+			// MemberwiseClone is shallow, so the Tokens, Expressions and ParseOrder dictionaries
+			// are copied: local overrides written by ParseXml stay out of the global config.
 			ParserConfig newconfig = (ParserConfig)ParserConfig.Global.MemberwiseClone();
+			newconfig.Tokens = new Dictionary<string, TokenInfo>(newconfig.Tokens);
+			newconfig.Expressions = new Dictionary<string, ExpressionInfo>(newconfig.Expressions);
+			newconfig.ParseOrder = new Dictionary<ParseMode, string[]>(newconfig.ParseOrder);
 			if (localParserConfig != null)
 			{
 				ParserConfig.ParseXml(localParserConfig, newconfig);
@@ -304,9 +306,9 @@ namespace EcmaDoc.Core.Configuration
 			}
 
 			XmlElement types = configNode.SelectSingleNode("c:types", nsman) as XmlElement;
-			// ExternalTypes is always replaced, so a local config without c:types clears the
-			// inherited types.
-			target.ExternalTypes = new ExternalTypeConfiguration(types);
+			// Like the formats, a local config without c:types keeps the inherited types.
+			if (types != null || target.ExternalTypes == null)
+				target.ExternalTypes = new ExternalTypeConfiguration(types);
 		}
 		private static System.Xml.Schema.ValidationEventHandler validationHandler = (sender, e) =>
 			{
