@@ -42,6 +42,11 @@ namespace EcmaDoc.Tests
 			Assert.Equal("../src", loaded.Locations.Single().Path);
 			Assert.Equal("js", loaded.Locations.Single().Extensions);
 
+			// A document read without the optional fileExtension keeps the default one.
+			var document = new XmlDocument();
+			document.LoadXml(File.ReadAllText(projectFile).Replace(" fileExtension=\".html\"", string.Empty));
+			Assert.Equal("index.html", new ProjectInfo(document).GetProjectFileName(HtmlPageType.Default, false));
+
 			Project.Create(projectFile).ExecuteOperation("Process project");
 
 			var output = Path.Combine(example.Folder, "saved", "apidocs");

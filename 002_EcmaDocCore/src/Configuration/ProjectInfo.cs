@@ -74,6 +74,7 @@ namespace EcmaDoc.Core.Configuration
 		/// </summary>
 		/// <param name="configDoc">The project configuration document.</param>
 		public ProjectInfo(XmlDocument configDoc)
+			: this()
 		{
 			if (configDoc == null)
 				throw new ArgumentNullException("configDoc");
