@@ -138,9 +138,9 @@ namespace EcmaDoc.Core.Items
             {
                 int result = (Name != null ? Name.GetHashCode() : 0);
                 result = (result*397) ^ (Content != null ? Content.GetHashCode() : 0);
-                // Uses the dictionary reference hash, so two equal instances with separate
-                // attribute dictionaries may hash differently.
-                result = (result*397) ^ (Attributes != null ? Attributes.GetHashCode() : 0);
+                // Uses the attribute count, not the dictionary reference, so equal instances with
+                // separate attribute dictionaries hash alike.
+                result = (result*397) ^ (Attributes != null ? Attributes.Count : 0);
                 return result;
             }
         }
