@@ -104,6 +104,7 @@ namespace EcmaDoc.Core
             var rawContent = File.ReadAllText(inputPath);
 
             braceCount = 0;
+            contextIndex = 0;
             docCommentIndex = -1;
             comments = new List<string>();
             strings = new List<string>();
@@ -446,7 +447,7 @@ namespace EcmaDoc.Core
             for (var i = 0; i < nameParts.Length; i++)
             {
                 var name = nameParts[i];
-                if (name == "prototype" && !list[list.Count - 1].Contains("prototype"))
+                if (name == "prototype" && (list.Count == 0 || !list[list.Count - 1].Contains("prototype")))
                 {
                     if (protoPrepend)
                     {
