@@ -56,11 +56,12 @@ namespace EcmaDoc.Core.Configuration
 			get
 			{
 				// Created lazily without a lock; concurrent first calls may build two managers,
-				// each of which maps "c" to the same namespace.
+				// each of which maps "c" to the same namespace before it is published.
 				if (nsman == null)
 				{
-					nsman = new XmlNamespaceManager(new NameTable());
-					nsman.AddNamespace("c", ParserConfig.EcmaDocNamespace);
+					var manager = new XmlNamespaceManager(new NameTable());
+					manager.AddNamespace("c", ParserConfig.EcmaDocNamespace);
+					nsman = manager;
 				}
 				return nsman;
 			}
@@ -70,13 +71,13 @@ namespace EcmaDoc.Core.Configuration
 		{
 			get
 			{
-				// The null check is outside the lock and not repeated inside it, so two threads
-				// can both load the file.
+				// The null check is repeated inside the lock, so the file is loaded once.
 				if (global == null)
 				{
 					lock (lockObj)
 					{
-						global = new ParserConfig(Path);
+						if (global == null)
+							global = new ParserConfig(Path);
 					}
 				}
 				return global;
@@ -105,7 +106,9 @@ namespace EcmaDoc.Core.Configuration
 				{
 					lock (lockObj)
 					{
-						this.tokenHandlers = new Dictionary<string, TokenHandler>();
+						if (this.tokenHandlers != null)
+							return this.tokenHandlers;
+						var handlers = new Dictionary<string, TokenHandler>();
 						var handlerMethods = typeof (Handlers).GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 						foreach (var method in handlerMethods)
 						{
@@ -116,10 +119,12 @@ namespace EcmaDoc.Core.Configuration
 								// CreateDelegate throws if a marked method's signature does not
 								// match TokenHandler.
 								var handler = (TokenHandler)Delegate.CreateDelegate(typeof (TokenHandler), method);
-								if (!this.tokenHandlers.ContainsKey(name))
-									this.tokenHandlers.Add(name, handler);
+								if (!handlers.ContainsKey(name))
+									handlers.Add(name, handler);
 							}
 						}
+						// Published only when filled, so a reader never sees a partial table.
+						this.tokenHandlers = handlers;
 					}
 				}
 				return this.tokenHandlers;
@@ -134,7 +139,9 @@ namespace EcmaDoc.Core.Configuration
 				{
 					lock (lockObj)
 					{
-						this.matchHandlers = new Dictionary<string, MatchHandler>();
+						if (this.matchHandlers != null)
+							return this.matchHandlers;
+						var handlers = new Dictionary<string, MatchHandler>();
 						var handlerMethods = typeof (Handlers).GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 						foreach (var method in handlerMethods)
 						{
@@ -143,10 +150,11 @@ namespace EcmaDoc.Core.Configuration
 							{
 								string name = ((MatchHandlerAttribute)attrs[0]).Name;
 								var handler = (MatchHandler)Delegate.CreateDelegate(typeof (MatchHandler), method);
-								if (!this.matchHandlers.ContainsKey(name))
-									this.matchHandlers.Add(name, handler);
+								if (!handlers.ContainsKey(name))
+									handlers.Add(name, handler);
 							}
 						}
+						this.matchHandlers = handlers;
 					}
 				}
 				return this.matchHandlers;
@@ -198,9 +206,7 @@ namespace EcmaDoc.Core.Configuration
 				{
 					var mode = (XmlElement)modes.AppendChild(doc.CreateElement("mode", ParserConfig.EcmaDocNamespace));
 					mode.SetAttribute("name", key.ToString());
-					// Writes the order into a "value" attribute while ParseXml reads "order", so
-					// modes do not round-trip.
-					mode.SetAttribute("value", this.ParseOrder[key].Join(","));
+					mode.SetAttribute("order", this.ParseOrder[key].Join(","));
 				}
 			}
 			if (this.Expressions.Count > 0)
@@ -212,17 +218,18 @@ namespace EcmaDoc.Core.Configuration
 				}
 			}
 
-			// append the formats
-			root.AppendChild(doc.CreateElement("ConstructorSynopsis", ParserConfig.EcmaDocNamespace)).InnerText = this.ConstructorSynopsis;
-			root.AppendChild(doc.CreateElement("VariableSynopsis", ParserConfig.EcmaDocNamespace)).InnerText = this.VariableSynopsis;
-			root.AppendChild(doc.CreateElement("VariableSynopsisGlobal", ParserConfig.EcmaDocNamespace)).InnerText = this.VariableSynopsisGlobal;
-			root.AppendChild(doc.CreateElement("PropertySynopsis", ParserConfig.EcmaDocNamespace)).InnerText = this.PropertySynopsis;
-			root.AppendChild(doc.CreateElement("FunctionSynopsisFull", ParserConfig.EcmaDocNamespace)).InnerText = this.FunctionSynopsisFull;
-			root.AppendChild(doc.CreateElement("FunctionSynopsisBase", ParserConfig.EcmaDocNamespace)).InnerText = this.FunctionSynopsisBase;
-			root.AppendChild(doc.CreateElement("ReturnValueFormat", ParserConfig.EcmaDocNamespace)).InnerText = this.ReturnValueFormat;
-			root.AppendChild(doc.CreateElement("ArgumentFormat", ParserConfig.EcmaDocNamespace)).InnerText = this.ArgumentFormat;
-			root.AppendChild(doc.CreateElement("CommaFormat", ParserConfig.EcmaDocNamespace)).InnerText = this.CommaFormat;
-			root.AppendChild(doc.CreateElement("LinkFormat", ParserConfig.EcmaDocNamespace)).InnerText = this.LinkFormat;
+			// append the formats inside a format element, where ParseXml reads them
+			XmlNode format = root.AppendChild(doc.CreateElement("format", ParserConfig.EcmaDocNamespace));
+			format.AppendChild(doc.CreateElement("ConstructorSynopsis", ParserConfig.EcmaDocNamespace)).InnerText = this.ConstructorSynopsis;
+			format.AppendChild(doc.CreateElement("VariableSynopsis", ParserConfig.EcmaDocNamespace)).InnerText = this.VariableSynopsis;
+			format.AppendChild(doc.CreateElement("VariableSynopsisGlobal", ParserConfig.EcmaDocNamespace)).InnerText = this.VariableSynopsisGlobal;
+			format.AppendChild(doc.CreateElement("PropertySynopsis", ParserConfig.EcmaDocNamespace)).InnerText = this.PropertySynopsis;
+			format.AppendChild(doc.CreateElement("FunctionSynopsisFull", ParserConfig.EcmaDocNamespace)).InnerText = this.FunctionSynopsisFull;
+			format.AppendChild(doc.CreateElement("FunctionSynopsisBase", ParserConfig.EcmaDocNamespace)).InnerText = this.FunctionSynopsisBase;
+			format.AppendChild(doc.CreateElement("ReturnValueFormat", ParserConfig.EcmaDocNamespace)).InnerText = this.ReturnValueFormat;
+			format.AppendChild(doc.CreateElement("ArgumentFormat", ParserConfig.EcmaDocNamespace)).InnerText = this.ArgumentFormat;
+			format.AppendChild(doc.CreateElement("CommaFormat", ParserConfig.EcmaDocNamespace)).InnerText = this.CommaFormat;
+			format.AppendChild(doc.CreateElement("LinkFormat", ParserConfig.EcmaDocNamespace)).InnerText = this.LinkFormat;
 
 			return doc;
 		}
