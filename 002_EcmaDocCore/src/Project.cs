@@ -699,7 +699,8 @@ namespace EcmaDoc.Core
 					if ((type is FunctionItem) && ((FunctionItem)type).IsStatic)
 						continue;
 
-					// start at farthest ancestor and work toward current type
+					// start at the nearest ancestor and work outward, so the nearest definition of a
+					// name is the one inherited
 					var ancestors = type.Ancestors.Flatten<CodeItem>();
 					foreach (var ancestor in ancestors)
 					{
