@@ -39,7 +39,7 @@ namespace EcmaDoc.Core
 		}
 		
 		#endregion Constructors
-		#region Properites
+		#region Properties
 
 		public event Action<object, ProjectOperationProgressEventArgs> ProcessProgress;
 
@@ -83,7 +83,7 @@ namespace EcmaDoc.Core
 			private set;
 		}
 		
-		#endregion Properites
+		#endregion Properties
 		#region Factory Methods
 
 		public static Project Create()
@@ -105,15 +105,15 @@ namespace EcmaDoc.Core
 		#endregion Factory Methods
 		#region Regex
 
-		private static readonly Regex typeExpr1 = new Regex(@"<see type=('|"")(?'type'.*?)\1\s*/>", RegexOptions.Compiled);
+		private static readonly Regex selfClosingSeeExpr = new Regex(@"<see type=('|"")(?'type'.*?)\1\s*/>", RegexOptions.Compiled);
 
-		private static readonly Regex typeExpr2 = new Regex(@"<see type=('|"")(?'type'.*?)\1\s*>(?'text'.*?)</see>", RegexOptions.Compiled);
+		private static readonly Regex pairedSeeExpr = new Regex(@"<see type=('|"")(?'type'.*?)\1\s*>(?'text'.*?)</see>", RegexOptions.Compiled);
 
-		private static readonly Regex typeExpr3 = new Regex(@"\{@see\s+(?'type'\S+)\}", RegexOptions.Compiled);
+		private static readonly Regex inlineSeeExpr = new Regex(@"\{@see\s+(?'type'\S+)\}", RegexOptions.Compiled);
 		
-		private static readonly Regex typeExpr4 = new Regex(@"(?'prefix'<c>)(?'type'\S+)(?'suffix'</c>)", RegexOptions.Compiled);
+		private static readonly Regex codeSpanTypeExpr = new Regex(@"(?'prefix'<c>)(?'type'\S+)(?'suffix'</c>)", RegexOptions.Compiled);
 		
-		private static readonly Regex markupExpr1 = new Regex(@"<c>(?'type'.*?)</c>", RegexOptions.Compiled);
+		private static readonly Regex codeSpanExpr = new Regex(@"<c>(?'type'.*?)</c>", RegexOptions.Compiled);
 
 		#endregion Regex
 		#region Logging
@@ -183,7 +183,7 @@ namespace EcmaDoc.Core
 		}
 
 		[ProjectOperationAttribute("Process object model")]
-		internal void ProcessObjectModell()
+		internal void ProcessObjectModel()
 		{
 			this.Reset();
 
@@ -207,7 +207,7 @@ namespace EcmaDoc.Core
 		{
 			var operation = new ProjectOperation("Regenerate Output", new Dictionary<string, Action>
 		    {
-		        { Strings.GeneratingOutput, ReGenerateHtml }
+		        { Strings.GeneratingOutput, RegenerateHtml }
 		    });
 
 			this.ProcessOperation(operation);
@@ -755,7 +755,7 @@ namespace EcmaDoc.Core
 		}
 
 		[OperationStep]
-		internal void ReGenerateHtml()
+		internal void RegenerateHtml()
 		{
 			var xml = new XmlDocument();
 			// Regenerates from the saved project file rather than the in-memory model, which Reset
@@ -920,7 +920,7 @@ namespace EcmaDoc.Core
 
 		internal string ProcessString(string value, CodeItem member)
 		{
-			var typeEvaluator1 =
+			var seeEvaluator =
 				new Func<Match, string>(
 					m =>
 						{
@@ -942,7 +942,7 @@ namespace EcmaDoc.Core
 							return "<c>" + type + "</c>";
 						});
 
-			var typeEvaluator2 =
+			var codeSpanEvaluator =
 				new Func<Match, string>(
 					m =>
 						{
@@ -970,17 +970,17 @@ namespace EcmaDoc.Core
 			// The self-closing see form runs before the paired form so each tag is matched only by
 			// its own expression; the bare code-span form runs last, after see tags have become
 			// links.
-			value = typeExpr1.Replace(value, typeEvaluator1.Invoke);
-			value = typeExpr2.Replace(value, typeEvaluator1.Invoke);
-			value = typeExpr3.Replace(value, typeEvaluator1.Invoke);
-			value = typeExpr4.Replace(value, typeEvaluator2.Invoke);
+			value = selfClosingSeeExpr.Replace(value, seeEvaluator.Invoke);
+			value = pairedSeeExpr.Replace(value, seeEvaluator.Invoke);
+			value = inlineSeeExpr.Replace(value, seeEvaluator.Invoke);
+			value = codeSpanTypeExpr.Replace(value, codeSpanEvaluator.Invoke);
 
 			return this.ProcessMarkup(value);
 		}
 
 		internal string ProcessMarkup(string value)
 		{
-			value = markupExpr1.Replace(
+			value = codeSpanExpr.Replace(
 				value,
 				m =>
 				 {
@@ -1074,9 +1074,7 @@ namespace EcmaDoc.Core
 			if (targetNamespace == null)
 				return null;
 
-			var member = this.FindMember(typeName, targetNamespace);
-			
-			return member;
+			return this.FindMember(typeName, targetNamespace);
 		}
 		
 		internal CodeItem FindMember(string typeName, CodeItem searchIn)
@@ -1165,8 +1163,7 @@ namespace EcmaDoc.Core
 			var resolvedPath = Info.ResolvePath(pathInfo.Path);
 			var extensions = pathInfo.IncludeExtensions;
 			var files = extensions.Split(';').SelectMany(pattern => Directory.GetFiles(resolvedPath, pattern, SearchOption.AllDirectories));
-			var list = new List<string>(files.Where(pathInfo.IsValidFile));
-			return list;
+			return new List<string>(files.Where(pathInfo.IsValidFile));
 		}
 
 		private DocumentItem ParseFile(ProjectItem project, Parser parser, string filePath)
@@ -1252,7 +1249,7 @@ namespace EcmaDoc.Core
 
 		#endregion Internal
 
-		#endregion Helper Methods
+		#endregion Helpers
 
 		#region Fields
 
