@@ -81,11 +81,7 @@ namespace EcmaDoc.Core
             {
                 throw new ArgumentNullException("config");
             }
-            else
-            {
-                Config = config;
-                return;
-            }
+            Config = config;
         }
 
         public ParserConfig Config { get; private set; }
@@ -282,7 +278,7 @@ namespace EcmaDoc.Core
 
                 if (!Config.MatchHandlers.ContainsKey(exprInfo.HandlerName))
                 {
-                    Log.WriteLine(LogCategory.Error, "There is no match handler registered with name {0}", (object)exprInfo.HandlerName);
+                    Log.WriteLine(LogCategory.Error, "There is no match handler registered with name {0}", exprInfo.HandlerName);
                     // If any handler is missing, the remaining expressions for this mode are
                     // skipped, not only the one that lacks a handler.
                     return;
@@ -333,7 +329,7 @@ namespace EcmaDoc.Core
 
             // A visibility that the member already has is kept only if the owner has a group for
             // it. Otherwise it is derived from the flags and the name.
-            if (member.Visibility != 0 && currentItem.MemberGroups.ContainsKey(member.Visibility))
+            if (member.Visibility != Visibility.Default && currentItem.MemberGroups.ContainsKey(member.Visibility))
             {
                 visibility = member.Visibility;
             }
