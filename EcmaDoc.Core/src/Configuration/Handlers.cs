@@ -286,7 +286,7 @@ namespace EcmaDoc.Core.Configuration
 				Log.WriteLine(LogCategory.Error, "AddArgument handler called on a non-function context. Context is {0}. Data is: {1}", item.ToString(), match.Value);
 				return;
 			}
-			FunctionItem context = ((FunctionItem)item);
+			FunctionItem context = (FunctionItem)item;
 			string type = match.Data["Type"];
 			string range = match.Data["Range"];
 			string description = match.Data["Description"];
@@ -349,7 +349,7 @@ namespace EcmaDoc.Core.Configuration
 			}
 			Visibility v = Visibility.Default;
 			// If parsing fails v stays Default, which is then assigned.
-			ExtensionsMethods.TryParse<Visibility>(v, match.Data["value"], out v);
+			v.TryParse(match.Data["value"], out v);
 			item.Visibility = v;
 		}
 
@@ -362,7 +362,7 @@ namespace EcmaDoc.Core.Configuration
 			}
 			ItemType v = default(ItemType);
 			// If parsing fails v keeps the enum's default value, which is then assigned.
-			ExtensionsMethods.TryParse<ItemType>(v, match.Data["value"], out v);
+			v.TryParse(match.Data["value"], out v);
 			item.ItemType = v;
 		}
 
