@@ -13,9 +13,9 @@ namespace EcmaDoc.Core.Items
 	/// </summary>
 	public class Comment
 	{
-		#region Feilds
+		#region Fields
 		internal const string NodeName = "documentation";
-        #endregion Feilds
+        #endregion Fields
 
         #region Constructor
         /// <summary>
@@ -184,7 +184,7 @@ namespace EcmaDoc.Core.Items
             {
 				// Trailing whitespace only is removed; the "@" test below needs the line to start
 				// exactly at column 0 after the star prefix is stripped.
-				string Line = Lines[i].TrimEnd(new char[0]);
+				string Line = Lines[i].TrimEnd();
                 
 				/* Match token */
                 if (Line.IndexOf("@") == 0)

@@ -229,7 +229,7 @@ namespace EcmaDoc.Core.Items
 			string ReturnString = "void";
 			if (Returns != null)
 			{
-				if (Returns.TypeUrl != null && extended != false)
+				if (Returns.TypeUrl != null && extended)
 					ReturnString = Config.MakeLink(Returns.TypeUrl, Returns.Type);
 				else
 					ReturnString = Returns.Type;

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Xml;
 using EcmaDoc.Core.Configuration;
-using Enumerable = System.Linq.Enumerable;
 
 namespace EcmaDoc.Core.Items
 {
